@@ -6,6 +6,7 @@ using Owin;
 using API.GalraNo.com.Providers;
 using Microsoft.Owin.Security.OAuth;
 using Microsoft.Owin.Cors;
+using Microsoft.Owin.Security.Infrastructure;
 using API.GalraNo.com.IoC;
 using Autofac;
 using Autofac.Integration.WebApi;
@@ -30,6 +31,7 @@ namespace API.GalraNo.com {
             ConfigureOAuth(app);
 
             WebApiConfig.Register(config);
+            config.Services.Add(typeof(System.Web.Http.ExceptionHandling.IExceptionLogger), new Startup.TraceExceptionLogger());
             app.UseCors(CorsOptions.AllowAll);
             app.UseWebApi(config);
 
@@ -43,7 +45,11 @@ namespace API.GalraNo.com {
                 AllowInsecureHttp = false,
                 TokenEndpointPath = new PathString("/token"),
                 AccessTokenExpireTimeSpan = TimeSpan.FromMinutes(30),
-                Provider = new AuthorizationServerProvider()
+                Provider = new AuthorizationServerProvider(),
+                RefreshTokenProvider = new AuthenticationTokenProvider() {
+                    OnCreate = context => context.SetToken(context.SerializeTicket()),
+                    OnReceive = context => context.DeserializeTicket(context.Token)
+                }
             };
 
             app.UseOAuthAuthorizationServer(OAuthServerOptions);
@@ -64,7 +70,6 @@ namespace API.GalraNo.com {
 
             // Configure Web API with the dependency resolver.
             GlobalConfiguration.Configuration.DependencyResolver = resolver;
-            GlobalConfiguration.Configuration.Services.Add(typeof(System.Web.Http.ExceptionHandling.IExceptionLogger), new Startup.TraceExceptionLogger());
         }
     }
 }

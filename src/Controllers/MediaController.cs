@@ -26,6 +26,7 @@ namespace API.GalraNo.com.Controllers
         /// <summary>
         /// Updates the posted media record; the id in the route is not used by this method.
         /// </summary>
+        [Route("")]
         public void Post(Media media)
         {
             var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();

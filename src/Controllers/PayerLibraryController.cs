@@ -113,7 +113,7 @@ namespace API.GalraNo.com.Controllers
                 return _cacheData;
             }
 
-            var webRequest = WebRequest.Create("https://sso.payerdata.example/public_data/service.asmx/getPayerList");
+            var webRequest = WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["PayerDataUrl"]);
             var responseData = "";
 
             try

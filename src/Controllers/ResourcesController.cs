@@ -39,9 +39,9 @@ namespace API.GalraNo.com.Controllers
 
             foreach (var id in duplicateId)
             {
-                // Only the first match per ID is removed, so with exactly two copies one survives;
-                // with three, two remain.
-                resources.Remove(resources.Find(r=>r.ResourceID==id));
+                // Copies are removed from the front until one remains.
+                while (resources.Count(r => r.ResourceID == id) > 1)
+                    resources.Remove(resources.Find(r=>r.ResourceID==id));
             }
             return resources;
         }

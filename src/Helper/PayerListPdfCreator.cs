@@ -27,12 +27,12 @@ namespace API.GalraNo.com.Helper
                 //Create Table
                 PdfPTable table = new PdfPTable(ColumnCount);
                 table.HeaderRows = 1;//<-- Keeps the headers at the top for muliple pages
-                iTextSharp.text.Font boldTable = new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 6, iTextSharp.text.Font.BOLD);
+                iTextSharp.text.Font boldTable = new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 6, iTextSharp.text.Font.BOLD);
 
                 //Create Head Cell
                 var headerCell = new PdfPCell(new iTextSharp.text.Phrase("Payer Name", boldTable));
                 headerCell.Colspan = 1;
-                headerCell.BackgroundColor = iTextSharp.text.BaseColor.LIGHT_GRAY;
+                headerCell.BackgroundColor = iTextSharp.text.BaseColor.LightGray;
                 table.AddCell(headerCell);
 
                 //Apply Adjustments to the Reusable Cell
@@ -60,8 +60,8 @@ namespace API.GalraNo.com.Helper
                 table.AddCell(headerCell);
 
                 //Define Styling Before Loop
-                var cellTable = new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 6, iTextSharp.text.Font.NORMAL);
-                var cellTable2 = new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.ZAPFDINGBATS, 6, iTextSharp.text.Font.NORMAL);
+                var cellTable = new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 6, iTextSharp.text.Font.NORMAL);
+                var cellTable2 = new iTextSharp.text.Font(iTextSharp.text.Font.ZAPFDINGBATS, 6, iTextSharp.text.Font.NORMAL);
 
                 //Create Cell Holder
                 var bodyCell = new PdfPCell(new iTextSharp.text.Phrase(""))
@@ -98,7 +98,7 @@ namespace API.GalraNo.com.Helper
                 }
 
                 //Page Title
-                var title = new Paragraph("Payer List", new iTextSharp.text.Font(iTextSharp.text.Font.FontFamily.HELVETICA, 18, iTextSharp.text.Font.NORMAL));
+                var title = new Paragraph("Payer List", new iTextSharp.text.Font(iTextSharp.text.Font.HELVETICA, 18, iTextSharp.text.Font.NORMAL));
                 title.Alignment = Element.ALIGN_CENTER;
 
                 doc.Open();

@@ -1,0 +1,7 @@
+namespace GalraNo.core.Domain
+{
+    public class MediaModel
+    {
+        public int MediaId { get; set; }
+    }
+}
