@@ -4,7 +4,8 @@
 #   scripts/stack.sh start | stop | test
 # HTTPS_PORT (8443), HTTP_PORT (8080) and FASTCGI_PORT (9000) may be set; PostgreSQL (54329), the
 # SMTP sink (2525) and the payer data stand-in (8089) use the ports Web.config names and are
-# started only when nothing listens there yet. SHARED_DIR holds their data (default .run).
+# started only when nothing listens there yet. SHARED_DIR holds their data (default .run); the
+# database cluster lives in /tmp, where the postgres user can reach it.
 set -euo pipefail
 
 ROOT="$(cd "$(dirname "$0")/.." && pwd)"
@@ -32,7 +33,7 @@ install_packages() {
 }
 
 start_postgres() {
-    local data="$SHARED_DIR/pgdata"
+    local data="/tmp/galrano-pgdata-$(echo "$SHARED_DIR" | md5sum | cut -c1-8)"
     if ! listening $PG_PORT; then
         if [ ! -f "$data/PG_VERSION" ]; then
             mkdir -p "$data" && chown postgres "$data"
