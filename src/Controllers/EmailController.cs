@@ -100,7 +100,7 @@ namespace API.GalraNo.com.Controllers
             str.AppendLine(string.Format(CultureInfo.InvariantCulture, "DTSTART:{0:yyyyMMddTHHmmssZ}", startTime.ToUniversalTime()));
             str.AppendLine(string.Format(CultureInfo.InvariantCulture, "DTSTAMP:{0:yyyyMMddTHHmmssZ}", DateTime.UtcNow));
             str.AppendLine(string.Format(CultureInfo.InvariantCulture, "DTEND:{0:yyyyMMddTHHmmssZ}", endTime.ToUniversalTime()));
-            str.AppendLine(location);
+            str.AppendLine(string.Format(CultureInfo.InvariantCulture, "LOCATION:{0}", location));
             str.AppendLine(string.Format(CultureInfo.InvariantCulture, "UID:{0}", Guid.NewGuid()));
             str.AppendLine(string.Format(CultureInfo.InvariantCulture, "DESCRIPTION:{0}", mailMessage.Body));
             str.AppendLine(string.Format(CultureInfo.InvariantCulture, "X-ALT-DESC;FMTTYPE=text/html:{0}", mailMessage.Body));
