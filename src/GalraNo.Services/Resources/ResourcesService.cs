@@ -37,7 +37,7 @@ namespace GalraNo.Services.Resources
 
         public IEnumerable<int> GetSiteIdsByResourceIds(IEnumerable<int> resourceIds)
         {
-            return _dbContext.SqlQuery<int>("select distinct SiteID from SiteResources where ResourceID in @resourceIds order by SiteID",
+            return _dbContext.SqlQuery<int>("select distinct SiteID from SiteResources where ResourceID = any(@resourceIds) order by SiteID",
                 new { resourceIds = resourceIds.ToArray() });
         }
 
