@@ -44,7 +44,7 @@ namespace GalraNo.Services.CMS
 
         public IEnumerable<int> GetSiteIdsByEventIds(IEnumerable<int> eventIds)
         {
-            return _dbContext.SqlQuery<int>("select distinct SiteId from SiteEventsConfiguration where EventID in @eventIds order by SiteId",
+            return _dbContext.SqlQuery<int>("select distinct SiteId from SiteEventsConfiguration where EventID = any(@eventIds) order by SiteId",
                 new { eventIds = eventIds.ToArray() });
         }
 
