@@ -32,14 +32,11 @@ namespace API.GalraNo.com.Controllers
         public HttpResponseMessage GetXml()
         {
             byte[] xmlData;
-            using (var textWriter = new StringWriter())
+            using (var memoryStream = new MemoryStream())
             {
                 var xmlSerializer = new XmlSerializer(typeof(PayerList));
-                xmlSerializer.Serialize(textWriter, GetPayerDataAsPayerList());
-                var xmlOutput = textWriter.ToString();
-                // The XML declaration from a StringWriter says UTF-16, while the bytes sent are
-                // UTF-8.
-                xmlData = Encoding.UTF8.GetBytes(xmlOutput);
+                xmlSerializer.Serialize(memoryStream, GetPayerDataAsPayerList());
+                xmlData = memoryStream.ToArray();
             }
 
             var result = PrepareDownload("GalraNoClearinghousePayerList.xml",
@@ -143,10 +140,8 @@ namespace API.GalraNo.com.Controllers
                 context.Response.StatusCode = (int) response.StatusCode;
             }
 
-            // The time is stamped even when the fetch failed, so an empty or failed result is then
-            // held for the full six hours.
-            _cacheTime = DateTime.UtcNow;
             _cacheData = CleanData(responseData);
+            _cacheTime = DateTime.UtcNow;
 
             return _cacheData;
         }
