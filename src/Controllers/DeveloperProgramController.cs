@@ -2,6 +2,8 @@ using System;
 using System.Web.Http;
 using API.GalraNo.com.Tools;
 using System.Net.Http.Formatting;
+using System.Net;
+using API.GalraNo.com.Helper;
 
 namespace API.GalraNo.com.Controllers
 {
@@ -21,7 +23,8 @@ namespace API.GalraNo.com.Controllers
             }
             catch (Exception ex)
             {
-                return ex.Message + Environment.NewLine + ex.StackTrace;
+                Logger.Error(Request, ex);
+                throw new HttpResponseException(HttpStatusCode.InternalServerError);
             }
         }
     }

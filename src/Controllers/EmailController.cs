@@ -43,6 +43,7 @@ namespace API.GalraNo.com.Controllers
             
         }
 
+        [Authorize]
         [Route("api/v1/himmsformemail")]
         public void HimssFormEmail([FromBody]HIMSSEMAIL himssemail)
         {
@@ -153,6 +154,7 @@ namespace API.GalraNo.com.Controllers
                     var appDataPath = HostingEnvironment.MapPath("~/App_Data/Logs/");
                     var emailmessage = e.Message + "\n" + e.StackTrace;
                     System.IO.File.WriteAllText(appDataPath + "EmailError-" + DateTime.Now.ToString("MM-dd-yy-hh-mm-ss") + ".txt", emailmessage);
+                    throw new HttpResponseException(System.Net.HttpStatusCode.InternalServerError);
                 }
             }
         }
@@ -161,8 +163,8 @@ namespace API.GalraNo.com.Controllers
         {
             return new SmtpClient(smtpSettings.Network.Host, smtpSettings.Network.Port)
             {
-                Credentials = new System.Net.NetworkCredential(smtpSettings.Network.UserName, smtpSettings.Network.Password),
                 UseDefaultCredentials = smtpSettings.Network.DefaultCredentials,
+                Credentials = new System.Net.NetworkCredential(smtpSettings.Network.UserName, smtpSettings.Network.Password),
                 DeliveryMethod = smtpSettings.DeliveryMethod,
                 EnableSsl = smtpSettings.Network.EnableSsl
             };

@@ -8,6 +8,7 @@ using GalraNo.Services.Configuration;
 
 using System.Collections.Generic;
 using System.Web.Http;
+using System.Web.Http.Dependencies;
 using GalraNo.Services.product;
 using API.GalraNo.com.Models;
 using System.Collections;
@@ -31,12 +32,22 @@ namespace API.GalraNo.com.Controllers
     {
         private readonly IEventsService _eventsService;
         private readonly IEventsConfigService _eventsConfigServices;
+        private readonly IDependencyScope _scope;
 
         public EventsController()
         {
-            var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
-            _eventsService = (IEventsService)scope.GetService(typeof(IEventsService));
-            _eventsConfigServices = (IEventsConfigService)scope.GetService(typeof(IEventsConfigService));
+            _scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
+            _eventsService = (IEventsService)_scope.GetService(typeof(IEventsService));
+            _eventsConfigServices = (IEventsConfigService)_scope.GetService(typeof(IEventsConfigService));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _scope.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
 
@@ -171,7 +182,7 @@ namespace API.GalraNo.com.Controllers
                       
 
             int? footerImageRefId = 0;
-            footerImageRefId = null;
+            footerImageRefId = eventDetails.FooterImageRefID;
 
 
             eventDetails.EventName = model.EventName;

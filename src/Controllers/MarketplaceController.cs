@@ -3,6 +3,8 @@ using System.Web.Http;
 using API.GalraNo.com.Tools;
 using System.Net.Http.Formatting;
 using System.Net.Http;
+using System.Net;
+using API.GalraNo.com.Helper;
 
 namespace API.GalraNo.com.Controllers
 {
@@ -22,7 +24,8 @@ namespace API.GalraNo.com.Controllers
             }
             catch (Exception ex)
             {
-                return ex.Message + Environment.NewLine + ex.StackTrace;
+                Logger.Error(Request, ex);
+                throw new HttpResponseException(HttpStatusCode.InternalServerError);
             }
         }
     }

@@ -1,3 +1,4 @@
+using System.Net.Http;
 using System.Web.Http;
 using System.Web.Http.Results;
 using GalraNo.core.Domain.MediaManagement;
@@ -16,8 +17,9 @@ namespace API.GalraNo.com.Controllers
         [Route("")]
         public JsonResult<Media> Get(int id)
         {
-            // Each call opens its own scope to resolve the media service.
+            // Each call opens its own scope to resolve the media service; it ends with the request.
             var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
+            Request.RegisterForDispose(scope);
 
             var mediaService = (IMediaService)scope.GetService(typeof(IMediaService));
             return Json(mediaService.GetMediaById(id));
@@ -30,6 +32,7 @@ namespace API.GalraNo.com.Controllers
         public void Post(Media media)
         {
             var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
+            Request.RegisterForDispose(scope);
 
             var mediaService = (IMediaService)scope.GetService(typeof(IMediaService));
             mediaService.UpdateMedia(media);

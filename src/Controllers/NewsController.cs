@@ -4,6 +4,7 @@ using GalraNo.core.Domain.CMS;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
+using System.Web.Http.Dependencies;
 using System.Web.Http.Results;
 using API.GalraNo.com.Helper;
 using API.GalraNo.com.Models;
@@ -16,6 +17,7 @@ namespace API.GalraNo.com.Controllers
     public class NewsController : ApiController
     {
         readonly INewsService _newsService;
+        readonly IDependencyScope _scope;
 
         /// <summary>
         /// The service is resolved from a new dependency scope because the controller takes no
@@ -23,8 +25,17 @@ namespace API.GalraNo.com.Controllers
         /// </summary>
         public NewsController()
         {
-            var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
-            _newsService = (INewsService)scope.GetService(typeof(INewsService));
+            _scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
+            _newsService = (INewsService)_scope.GetService(typeof(INewsService));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _scope.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         // GET /api/News/{id}

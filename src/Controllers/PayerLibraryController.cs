@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Web;
 using System.Web.Http;
@@ -22,8 +23,8 @@ namespace API.GalraNo.com.Controllers
     public class PayerLibraryController : ApiController
     {
         /// <summary>
-        /// Shared by every request; both fields are written together after each fetch and read
-        /// without a lock.
+        /// Shared by every request; both fields are read and written only in DownloadPayerData,
+        /// which serves one request at a time.
         /// </summary>
         private static DateTime _cacheTime;
         private static string _cacheData;
@@ -99,6 +100,7 @@ namespace API.GalraNo.com.Controllers
             return JsonConvert.DeserializeObject<PayerList>(payerListString);
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private static string DownloadPayerData(HttpContext context)
         {
             // The default DateTime is far in the past, so the first call always fetches; after a
@@ -135,9 +137,12 @@ namespace API.GalraNo.com.Controllers
             catch (WebException ex)
             {
                 var response = ex.Response as HttpWebResponse;
-                // Copies the remote status onto the outgoing response, and responseData stays
-                // empty.
-                context.Response.StatusCode = (int) response.StatusCode;
+                // Copies the remote status, when the service answered, onto the outgoing response,
+                // and responseData stays empty.
+                if (response != null)
+                {
+                    context.Response.StatusCode = (int) response.StatusCode;
+                }
             }
 
             _cacheData = CleanData(responseData);

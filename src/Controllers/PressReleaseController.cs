@@ -2,6 +2,7 @@ using GalraNo.Services.CMS;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
+using System.Web.Http.Dependencies;
 using API.GalraNo.com.Models;
 
 namespace API.GalraNo.com.Controllers
@@ -9,6 +10,7 @@ namespace API.GalraNo.com.Controllers
     public class PressReleaseController : ApiController
     {
         readonly IPressReleaseService _releaseService;
+        readonly IDependencyScope _scope;
 
         /// <summary>
         /// The service is resolved from a new scope opened here, since the controller has no
@@ -16,8 +18,17 @@ namespace API.GalraNo.com.Controllers
         /// </summary>
         public PressReleaseController()
         {
-            var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
-            _releaseService = (IPressReleaseService)scope.GetService(typeof(IPressReleaseService));
+            _scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
+            _releaseService = (IPressReleaseService)_scope.GetService(typeof(IPressReleaseService));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _scope.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
         public List<PressReleaseMediaModel> Get(string site)

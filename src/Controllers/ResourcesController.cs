@@ -3,6 +3,7 @@ using GalraNo.Services.Resources;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
+using System.Web.Http.Dependencies;
 using System.Web.Http.Results;
 using API.GalraNo.com.Helper;
 
@@ -14,10 +15,20 @@ namespace API.GalraNo.com.Controllers
     public class ResourcesController : ApiController
     {
         readonly IResourcesService _resourcesService;
+        readonly IDependencyScope _scope;
         public ResourcesController()
         {
-            var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
-            _resourcesService = (IResourcesService)scope.GetService(typeof(IResourcesService));
+            _scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
+            _resourcesService = (IResourcesService)_scope.GetService(typeof(IResourcesService));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _scope.Dispose();
+            }
+            base.Dispose(disposing);
         }
         [Route("api/v1/Resources")]
         public IList<Resource> Get()

@@ -6,18 +6,29 @@ using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Web;
 using System.Web.Http;
+using System.Web.Http.Dependencies;
 using System.Web.Http.Results;
 
 namespace API.GalraNo.com.Controllers {
     public class UGMController : ApiController {
         private readonly ISessionService _sessionService;
+        private readonly IDependencyScope _scope;
         //------------------------------------
         public UGMController()
         {
-            var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();  
-            _sessionService = (ISessionService)scope.GetService(typeof(ISessionService));         
+            _scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();  
+            _sessionService = (ISessionService)_scope.GetService(typeof(ISessionService));         
+        }
+        //------------------------------------
+        protected override void Dispose(bool disposing) {
+            if (disposing) {
+                _scope.Dispose();
+            }
+            base.Dispose(disposing);
         }
         //------------------------------------
         [Route("api/ugm/sessions/{year}/{type}")]
@@ -44,6 +55,7 @@ namespace API.GalraNo.com.Controllers {
             } catch (Exception ex) {
                 string fileName = HttpContext.Current.Server.MapPath("~/App_Data/Logs/");
                 System.IO.File.AppendAllText(fileName + "errors.txt", ex.Message + "\n" + ex.InnerException);
+                throw new HttpResponseException(HttpStatusCode.InternalServerError);
             }
 
             return lstAgenda;
@@ -76,6 +88,7 @@ namespace API.GalraNo.com.Controllers {
         [Route("api/ugm/sponsors")]
         public JsonResult<List<global::GalraNo.core.Domain.UGM.Sponsor>> GetSponsorList() {
             var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
+            Request.RegisterForDispose(scope);
             var _sponsorService = (ISponsorService)scope.GetService(typeof(ISponsorService));
             return base.Json(_sponsorService.GetSponsorList());
         }
@@ -84,14 +97,17 @@ namespace API.GalraNo.com.Controllers {
         [Route("api/ugm/polls/{Id}")]
         public JsonResult<global::GalraNo.core.Domain.UGM.LivePolling> GetPollsById(int Id) {
             var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
+            Request.RegisterForDispose(scope);
             var _livePollService = (ILivePollingService)scope.GetService(typeof(ILivePollingService));
             return base.Json(_livePollService.GetPollByID(Id));
         }
         //-------------------------------------
+        [Authorize]
         [Route("api/ugm/auth")]
         [HttpGet]
         public bool Authenticate(string email) {
             var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
+            Request.RegisterForDispose(scope);
             var _attendeeService = (IAttendeeService)scope.GetService(typeof(IAttendeeService));
             var attendee = _attendeeService.GetAttendeeByEmail(email);
             return attendee != null;

@@ -18,11 +18,17 @@ namespace API.GalraNo.com.Helper
             Log = LogManager.GetLogger(typeof(Logger));
 		   	 log4net.Config.XmlConfigurator.Configure();
         }
+        [field: ThreadStatic]
         public static string RawUrl { get; set; }
+        [field: ThreadStatic]
         public static string StackTrace { get; set; }
+        [field: ThreadStatic]
         public static string RefererUrl { get; set; }
+        [field: ThreadStatic]
         public static string TargetSite { get; set; }
+        [field: ThreadStatic]
         public static int Ng_ProfileId { get; set; }
+        [field: ThreadStatic]
         public static string RefererIP { get; set; }
 
         public static void Debug(object msg)

@@ -35,6 +35,7 @@ namespace API.GalraNo.com.Providers
             }
             catch(Exception ex) {
                 SaveErrorMessage(ex);
+                throw;
             }
         }
 
@@ -60,6 +61,7 @@ namespace API.GalraNo.com.Providers
             }
             catch(Exception ex) {
                 SaveErrorMessage(ex);
+                throw;
             }
         }
 
@@ -96,8 +98,8 @@ namespace API.GalraNo.com.Providers
             var settings = (System.Net.Configuration.SmtpSection)System.Configuration.ConfigurationManager.GetSection("mailSettings/current");
 
             var smtpServer = new SmtpClient(settings.Network.Host, settings.Network.Port);
-            smtpServer.Credentials = new NetworkCredential(settings.Network.UserName, settings.Network.Password);
             smtpServer.UseDefaultCredentials = settings.Network.DefaultCredentials;
+            smtpServer.Credentials = new NetworkCredential(settings.Network.UserName, settings.Network.Password);
             smtpServer.DeliveryMethod = settings.DeliveryMethod;
             smtpServer.EnableSsl = settings.Network.EnableSsl;
 

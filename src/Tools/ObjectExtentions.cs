@@ -86,7 +86,7 @@ namespace API.GalraNo.com.Tools
                 target = target.Replace("\"", "\"\"");
             }
 
-            if (target.Contains(",")){
+            if (target.Contains(",") || target.Contains("\"")){
                 target = string.Format("\"{0}\"", target);
             }
 
@@ -100,7 +100,7 @@ namespace API.GalraNo.com.Tools
 
         public static string ToJson(this object target, bool useCamelCase = true) {
             if (target == null) {
-                return "{ message: 'target object is null!'}";
+                return "{ \"message\": \"target object is null!\"}";
             }
             try {
                 if (useCamelCase) {

@@ -5,17 +5,17 @@ using System.Web.Hosting;
 
 namespace API.GalraNo.com.Tools {
     public static class Utils {
-        public static string DateTimeStamp = DateTime.Now.ToString("MM-dd-yy-hh-mm-ss");
+        public static string DateTimeStamp { get { return DateTime.Now.ToString("MM-dd-yy-hh-mm-ss"); } }
         public static string OnBoardingCsvPath = GetPath("developer");
 
         /// <summary>
         /// Is this call using test ws
         /// </summary>
-        public static bool IsTest = HasHost("webservicestest");
+        public static bool IsTest { get { return HasHost("webservicestest"); } }
         /// <summary>
         /// is this call using local ws
         /// </summary>
-        public static bool IsLocal = HasHost("localhost");
+        public static bool IsLocal { get { return HasHost("localhost"); } }
 
         public static Exception FieldError(string fieldName) {
             return new Exception("The " + fieldName + " field is null or empty, please provide a value.");

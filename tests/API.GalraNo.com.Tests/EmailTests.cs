@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 namespace API.GalraNo.com.Tests
@@ -72,9 +73,12 @@ namespace API.GalraNo.com.Tests
         }
 
         [Fact]
-        public void MeetingInviteCarriesCalendarEvent()
+        public void MeetingInviteCarriesCalendarEventAndNeedsAToken()
         {
-            Api.Send(HttpMethod.Post, "/api/v1/himmsformemail", new { subject = "Meet " + _id, body = "Agenda", recipients = "bob@x.example,cy@x.example", location = "Hall B", chosenStart = "2030-03-05T14:00:00Z", chosenEnd = "2030-03-05T15:30:00Z" });
+            var invite = new { subject = "Meet " + _id, body = "Agenda", recipients = "bob@x.example,cy@x.example", location = "Hall B", chosenStart = "2030-03-05T14:00:00Z", chosenEnd = "2030-03-05T15:30:00Z" };
+            Assert.Equal(401, (int)Api.Send(HttpMethod.Post, "/api/v1/himmsformemail", invite).StatusCode);
+            Assert.Empty(Mails());
+            Api.Send(HttpMethod.Post, "/api/v1/himmsformemail", invite, Api.Token());
 
             var mail = Mail("Subject: Meet " + _id);
             Sent(mail, "bob@x.example, cy@x.example", "Meet " + _id, "content-type: text/calendar; method=REQUEST");
@@ -94,6 +98,23 @@ namespace API.GalraNo.com.Tests
 
             Api.Post("/api/v1/devportal", new { FirstName = "NoCo" + _id });
             Assert.Matches("filename=api_onboarding_info" + Stamp, Mail("FirstName,NoCo" + _id));
+
+            Thread.Sleep(1100);
+            Api.Send(HttpMethod.Post, "/api/v1/devportal", new { FirstName = "Remote" + _id }, baseUrl: Api.Url.Replace("localhost", "127.0.0.1"));
+            var remote = Mail("FirstName,Remote" + _id);
+            Assert.Contains("X-Envelope-To: api-program@mail.example, partners@mail.example\n", remote);
+            Assert.NotEqual(Regex.Match(mail, Stamp).Value, Regex.Match(remote, Stamp).Value);
+        }
+
+        [Fact]
+        public void FormFailureIsAServerErrorWithoutDetails()
+        {
+            foreach (var path in new[] { "/api/v1/devportal", "/api/marketplace/testimonial" })
+            {
+                var response = Api.Send(HttpMethod.Post, path);
+                Assert.Equal(500, (int)response.StatusCode);
+                Assert.DoesNotContain(" at ", response.Content.ReadAsStringAsync().Result);
+            }
         }
 
         [Fact]

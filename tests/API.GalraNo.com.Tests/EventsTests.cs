@@ -92,13 +92,14 @@ namespace API.GalraNo.com.Tests
         public void PutUpdatesTheStoredEvent()
         {
             var id = Ev(Guid.NewGuid().ToString(), W, 2, 1, null);
+            Api.Sql("update Events set FooterImageRefID = 7 where EventID = @p0", id);
             var name = Guid.NewGuid().ToString();
 
             var response = Api.Send(HttpMethod.Put, "/api/Events/" + id, new { eventName = name, eventType = T, location = "Oslo", startDate = DateTime.Today.AddDays(3) });
 
             Assert.Equal(204, (int)response.StatusCode);
-            Assert.Equal(name + " Trade Show Oslo f " + DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"),
-                Api.Sql("select concat_ws(' ', EventName, EventType, Location, Enabled, StartDate::date) from Events where EventID = @p0", id));
+            Assert.Equal(name + " Trade Show Oslo f " + DateTime.Today.AddDays(3).ToString("yyyy-MM-dd") + " 7",
+                Api.Sql("select concat_ws(' ', EventName, EventType, Location, Enabled, StartDate::date, FooterImageRefID) from Events where EventID = @p0", id));
         }
 
         [Fact]

@@ -75,13 +75,15 @@ namespace API.GalraNo.com.Tests
         }
 
         [Fact]
-        public void AuthIsTrueOnlyForAStoredAttendeeEmail()
+        public void AuthIsTrueOnlyForAStoredAttendeeEmailAndNeedsAToken()
         {
             var email = Guid.NewGuid().ToString("N") + "@attendee.example";
             Api.Sql("insert into Attendee (FirstName, Email) values ('Ann', @p0)", email);
+            var token = Api.Token();
 
-            Assert.True(Api.Get("/api/ugm/auth?email=" + Uri.EscapeDataString(email)).GetBoolean());
-            Assert.False(Api.Get("/api/ugm/auth?email=other." + Uri.EscapeDataString(email)).GetBoolean());
+            Assert.True(Api.Get("/api/ugm/auth?email=" + Uri.EscapeDataString(email), token).GetBoolean());
+            Assert.False(Api.Get("/api/ugm/auth?email=other." + Uri.EscapeDataString(email), token).GetBoolean());
+            Assert.Equal(401, (int)Api.Send(System.Net.Http.HttpMethod.Get, "/api/ugm/auth?email=" + Uri.EscapeDataString(email)).StatusCode);
         }
     }
 }
