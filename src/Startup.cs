@@ -31,7 +31,7 @@ namespace API.GalraNo.com {
             ConfigureOAuth(app);
 
             WebApiConfig.Register(config);
-            config.Services.Add(typeof(System.Web.Http.ExceptionHandling.IExceptionLogger), new Startup.TraceExceptionLogger());
+            config.Services.Add(typeof(System.Web.Http.ExceptionHandling.IExceptionLogger), new TraceExceptionLogger());
             app.UseCors(CorsOptions.AllowAll);
             app.UseWebApi(config);
 
@@ -65,8 +65,8 @@ namespace API.GalraNo.com {
 
             // Build the container.
             var container = DependencyRegistrar.RegisterServices(builder);
-            // Create the depenedency resolver.
-            var resolver = new AutofacWebApiDependencyResolver((ILifetimeScope)container);
+            // Create the dependency resolver.
+            var resolver = new AutofacWebApiDependencyResolver(container);
 
             // Configure Web API with the dependency resolver.
             GlobalConfiguration.Configuration.DependencyResolver = resolver;
