@@ -9,6 +9,7 @@ using GalraNo.Services.Configuration;
 using System.Collections.Generic;
 using System.Web.Http;
 using System.Web.Http.Dependencies;
+using System.Web.Http.Results;
 using GalraNo.Services.product;
 using API.GalraNo.com.Models;
 using System.Collections;
@@ -54,15 +55,13 @@ namespace API.GalraNo.com.Controllers
         [Route("api/v1/Events/Site")]
         public IEnumerable<int> Post([FromBody]IEnumerable<int> ids)
         {
-            var results = _eventsService.GetSiteIdsByEventIds(ids);
-            return results;
+            return _eventsService.GetSiteIdsByEventIds(ids);
         }
         [Route("api/v1/Events/UpcomingWebinars/{count}")]
         public object GetUpcomingWebinars(int count)
         {
             
-            var results = _eventsService.GetUpcomingWebinars(count);
-            return results;
+            return _eventsService.GetUpcomingWebinars(count);
         }
 
         [Route("api/v1/Events/Webinars")]
@@ -109,12 +108,11 @@ namespace API.GalraNo.com.Controllers
          
 
         [Route("api/Events/{id}")]
-        public System.Web.Http.Results.JsonResult<Events> Get(int id)
+        public JsonResult<Events> Get(int id)
         {
-            var results = _eventsService.GetEventsByID(id);
-            return Json(results);
+            return Json(_eventsService.GetEventsByID(id));
         }
-        [System.Web.Http.HttpPost]
+        [HttpPost]
         [Route("api/Events")]
         public void Post(EventsModel model)
         {
@@ -159,30 +157,27 @@ namespace API.GalraNo.com.Controllers
             
 
         }
-        [System.Web.Http.Route("api/Site/{id}/Events")]
-        public System.Web.Http.Results.JsonResult<List<Events>> GetEventsBySiteId(int id)
+        [Route("api/Site/{id}/Events")]
+        public JsonResult<List<Events>> GetEventsBySiteId(int id)
         {
-            var results = _eventsService.GetEventListBySiteId(id);
-            return Json(results);
+            return Json(_eventsService.GetEventListBySiteId(id));
         }
 
-        [System.Web.Http.Route("api/Site/{id}/UpcomingEnabledEvents")]
-        public System.Web.Http.Results.JsonResult<List<Events>> GetEnabledEventsBySiteId(int id)
+        [Route("api/Site/{id}/UpcomingEnabledEvents")]
+        public JsonResult<List<Events>> GetEnabledEventsBySiteId(int id)
         {
-            var results = _eventsService.GetUpcomingEnabledEventListBySiteId(id);
-            return Json(results);
+            return Json(_eventsService.GetUpcomingEnabledEventListBySiteId(id));
         }
 
-        [System.Web.Http.HttpPut]
-        [System.Web.Http.Route("api/Events/{id}")]
+        [HttpPut]
+        [Route("api/Events/{id}")]
         public void Put(int id, EventsModel model)
         {
 
-            var eventDetails = _eventsService.GetEventsById(id);
+            var eventDetails = _eventsService.GetEventsByID(id);
                       
 
-            int? footerImageRefId = 0;
-            footerImageRefId = eventDetails.FooterImageRefID;
+            int? footerImageRefId = eventDetails.FooterImageRefID;
 
 
             eventDetails.EventName = model.EventName;

@@ -15,7 +15,6 @@ namespace GalraNo.Services.CMS
         IEnumerable<Events> GetEventList(string eventType);
         IEnumerable<Events> GetArchivedEventList();
         Events GetEventsByID(int eventId);
-        Events GetEventsById(int eventId);
         void AddEvent(Events eventData);
         void EditEvent(Events eventData);
         List<Events> GetEventListBySiteId(int siteId);
@@ -75,11 +74,6 @@ namespace GalraNo.Services.CMS
         public Events GetEventsByID(int eventId)
         {
             return _eventsRepository.GetById(eventId);
-        }
-
-        public Events GetEventsById(int eventId)
-        {
-            return GetEventsByID(eventId);
         }
 
         public void AddEvent(Events eventData)
