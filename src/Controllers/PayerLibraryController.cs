@@ -40,9 +40,8 @@ namespace API.GalraNo.com.Controllers
                 xmlData = memoryStream.ToArray();
             }
 
-            var result = PrepareDownload("GalraNoClearinghousePayerList.xml",
+            return PrepareDownload("GalraNoClearinghousePayerList.xml",
                 "application/xml", new MemoryStream(xmlData));
-            return result;
         }
 
         [Route("api/v1/clearinghouse/pdf")]
@@ -52,9 +51,8 @@ namespace API.GalraNo.com.Controllers
             var pdfImagePath = HttpContext.Current.Server.MapPath("~/App_Data/NG_Logo_Final_RGB_800x178_72dpi.png");
             var pdf = PayerListPdfCreator.CreatePdf(payerList, pdfImagePath);
 
-            var result = PrepareDownload("GalraNoClearinghousePayerList.pdf",
+            return PrepareDownload("GalraNoClearinghousePayerList.pdf",
                 "application/pdf", new MemoryStream(pdf));
-            return result;
         }
 
         [Route("api/v1/clearinghouse/excel")]
@@ -63,16 +61,14 @@ namespace API.GalraNo.com.Controllers
             var payerList = GetPayerDataAsPayerList();
             var excel = PayerListExcelCreator.Create(payerList);
 
-            var result = PrepareDownload("GalraNoClearinghousePayerList.xlsx",
+            return PrepareDownload("GalraNoClearinghousePayerList.xlsx",
                 "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", new MemoryStream(excel));
-            return result;
         }
 
         [Route("api/v1/clearinghouse/data")]
         public string GetPayerData()
         {
-            var payerData = DownloadPayerData(HttpContext.Current);
-            return payerData;
+            return DownloadPayerData(HttpContext.Current);
         }
 
         private static HttpResponseMessage PrepareDownload(string fileName, string mediaType, MemoryStream stream)
@@ -123,7 +119,7 @@ namespace API.GalraNo.com.Controllers
                     var stream = httpWebResponse.GetResponseStream();
                     if (stream == null)
                     {
-                        context.Response.StatusCode = 404;
+                        context.Response.StatusCode = (int)HttpStatusCode.NotFound;
                         return "";
                     }
 

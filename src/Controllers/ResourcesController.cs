@@ -73,10 +73,9 @@ namespace API.GalraNo.com.Controllers
             // An unknown ID returns an empty detail object rather than a 404.
             if (oResources == null)
             {
-                Logger.Info(Request, "Resource not found for the ResourceID : " + id.ToString());
+                Logger.Info(Request, "Resource not found for the ResourceID : " + id);
                 //Empty object returned if null
-                Zaldalix.Bridge.MVC.Models.WebResourceDetail oTempDetail = new Zaldalix.Bridge.MVC.Models.WebResourceDetail(); ;
-                return Json(oTempDetail);
+                return Json(new Zaldalix.Bridge.MVC.Models.WebResourceDetail());
             }
             Zaldalix.Bridge.MVC.Models.WebResourceDetail oDetail = new
                 Zaldalix.Bridge.MVC.Models.WebResourceDetail()

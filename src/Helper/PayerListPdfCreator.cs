@@ -15,9 +15,9 @@ namespace API.GalraNo.com.Helper
         public static byte[] CreatePdf(PayerList payerList, string imgPath)
         {
             //Create Logo
-            var gif = Image.GetInstance(imgPath);
-            gif.ScalePercent(50f);
-            gif.Alignment = Element.ALIGN_MIDDLE;
+            var logo = Image.GetInstance(imgPath);
+            logo.ScalePercent(50f);
+            logo.Alignment = Element.ALIGN_MIDDLE;
 
             using (var memoryStream = new MemoryStream())
             {
@@ -102,7 +102,7 @@ namespace API.GalraNo.com.Helper
                 title.Alignment = Element.ALIGN_CENTER;
 
                 doc.Open();
-                doc.Add(gif);
+                doc.Add(logo);
                 doc.Add(title);
                 doc.NewPage();
                 doc.Add(table);
