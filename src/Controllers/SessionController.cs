@@ -1,4 +1,5 @@
 using API.GalraNo.com.Models;
+using GalraNo.core.Domain.UGM;
 using GalraNo.Services.UGM;
 using System;
 using System.Collections.Generic;
@@ -65,7 +66,7 @@ namespace API.GalraNo.com.Controllers {
         private List<DateTime> getSessionDates() {
             IFormatProvider culture = new CultureInfo("en-US");
             var dates = ConfigurationManager.AppSettings["UGMDates"].Split(',');
-            return (from string date in dates select Convert.ToDateTime(date, culture)).ToList();
+            return (from date in dates select Convert.ToDateTime(date, culture)).ToList();
         }
         //------------------------------------
         [Route("api/ugm/sessions/{year}")]
@@ -86,20 +87,20 @@ namespace API.GalraNo.com.Controllers {
 
         //------------------------------------
         [Route("api/ugm/sponsors")]
-        public JsonResult<List<global::GalraNo.core.Domain.UGM.Sponsor>> GetSponsorList() {
+        public JsonResult<List<Sponsor>> GetSponsorList() {
             var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
             Request.RegisterForDispose(scope);
-            var _sponsorService = (ISponsorService)scope.GetService(typeof(ISponsorService));
-            return base.Json(_sponsorService.GetSponsorList());
+            var sponsorService = (ISponsorService)scope.GetService(typeof(ISponsorService));
+            return Json(sponsorService.GetSponsorList());
         }
        
         //------------------------------------ 
         [Route("api/ugm/polls/{Id}")]
-        public JsonResult<global::GalraNo.core.Domain.UGM.LivePolling> GetPollsById(int Id) {
+        public JsonResult<LivePolling> GetPollsById(int Id) {
             var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
             Request.RegisterForDispose(scope);
-            var _livePollService = (ILivePollingService)scope.GetService(typeof(ILivePollingService));
-            return base.Json(_livePollService.GetPollByID(Id));
+            var livePollService = (ILivePollingService)scope.GetService(typeof(ILivePollingService));
+            return Json(livePollService.GetPollByID(Id));
         }
         //-------------------------------------
         [Authorize]
@@ -108,8 +109,8 @@ namespace API.GalraNo.com.Controllers {
         public bool Authenticate(string email) {
             var scope = GlobalConfiguration.Configuration.DependencyResolver.BeginScope();
             Request.RegisterForDispose(scope);
-            var _attendeeService = (IAttendeeService)scope.GetService(typeof(IAttendeeService));
-            var attendee = _attendeeService.GetAttendeeByEmail(email);
+            var attendeeService = (IAttendeeService)scope.GetService(typeof(IAttendeeService));
+            var attendee = attendeeService.GetAttendeeByEmail(email);
             return attendee != null;
         }
 
