@@ -11,6 +11,7 @@ using System.Web.Hosting;
 using System.Globalization;
 using System.Net.Mime;
 using API.GalraNo.com.Models;
+using API.GalraNo.com.Tools;
 using System.Web;
 
 
@@ -35,7 +36,7 @@ namespace API.GalraNo.com.Controllers
             SendEmails("Session Presenter Submission", body, new string[] {"presenter-review@mail.example", "events-team@mail.example"});
         }
         [Route("api/v1/emailtest")]
-        public void HimssFormEmail(string pass){
+        public void EmailTest(string pass){
             if (pass == "YOUR_TEST_PASSWORD")
             {
                 SendEmails("test", "test", new string[] { "presenter-review@mail.example" });
@@ -57,7 +58,7 @@ namespace API.GalraNo.com.Controllers
         private void SendInvite(string subject, string body, string toAddress, string location, DateTime startTime, DateTime endTime)
         {
             var appDataPath = HostingEnvironment.MapPath("~/App_Data/Logs/");
-            System.IO.File.WriteAllText(appDataPath + "EmailError-" + DateTime.Now.ToString("MM-dd-yy-hh-mm-ss") + ".txt", subject);
+            System.IO.File.WriteAllText(appDataPath + "EmailError-" + Utils.DateTimeStamp + ".txt", subject);
 
             using (MailMessage mailMessage = new MailMessage())
             {
@@ -78,7 +79,7 @@ namespace API.GalraNo.com.Controllers
 
                 using (var smtpClient = GetSettings(smtpSettings))
                 {
-                    System.Net.Mime.ContentType contype = new System.Net.Mime.ContentType("text/calendar");
+                    ContentType contype = new ContentType("text/calendar");
                     contype.Parameters.Add("method", "REQUEST");
                     contype.Parameters.Add("name", "Meeting.ics");
 
@@ -153,7 +154,7 @@ namespace API.GalraNo.com.Controllers
                 {
                     var appDataPath = HostingEnvironment.MapPath("~/App_Data/Logs/");
                     var emailmessage = e.Message + "\n" + e.StackTrace;
-                    System.IO.File.WriteAllText(appDataPath + "EmailError-" + DateTime.Now.ToString("MM-dd-yy-hh-mm-ss") + ".txt", emailmessage);
+                    System.IO.File.WriteAllText(appDataPath + "EmailError-" + Utils.DateTimeStamp + ".txt", emailmessage);
                     throw new HttpResponseException(System.Net.HttpStatusCode.InternalServerError);
                 }
             }
